@@ -533,6 +533,7 @@ namespace KBeIncopBD.ServiceReference
         object AS_DataRequest(string ProviderName, object[] Data);
 
         [System.ServiceModel.OperationContractAttribute(Action = "http://kactus/IKBeIncopWCF/AS_GetProviderNames", ReplyAction = "http://kactus/IKBeIncopWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
 
         [System.ServiceModel.OperationContractAttribute(Action = "http://kactus/IKBeIncopWCF/AS_GetParams", ReplyAction = "http://kactus/IKBeIncopWCF/AS_GetParamsResponse")]
