@@ -45,6 +45,11 @@ namespace KactusServer
             return Ejecutar(sql, valores, out afectadas);
         }
 
+        private static object[] PrimeraColumna(object[] filas)
+        {
+            return filas.Select(f => ((object[])f)[0]).ToArray();
+        }
+
         private void ValidarIngreso()
         {
             if (usuario == null)
@@ -60,7 +65,7 @@ namespace KactusServer
 
         private static object[] Columnas(string proveedor)
         {
-            return Consultar("SELECT name FROM pragma_table_info(?)", proveedor).Select(f => ((object[])f)[0]).ToArray();
+            return PrimeraColumna(Consultar("SELECT name FROM pragma_table_info(?)", proveedor));
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -101,7 +106,7 @@ namespace KactusServer
         public object AS_GetProviderNames()
         {
             ValidarIngreso();
-            return Consultar("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name").Select(f => ((object[])f)[0]).ToArray();
+            return PrimeraColumna(Consultar("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name"));
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
@@ -158,7 +163,7 @@ namespace KactusServer
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
             ValidarIngreso();
-            pDataOUT = pArrPrograma.Select(codigo => Consultar("SELECT ruta || ' ' || ? FROM programas WHERE codigo = ?", pStParams, codigo).Select(f => ((object[])f)[0]).FirstOrDefault() ?? "").ToArray();
+            pDataOUT = pArrPrograma.Select(codigo => PrimeraColumna(Consultar("SELECT ruta || ' ' || ? FROM programas WHERE codigo = ?", pStParams, codigo)).FirstOrDefault() ?? "").ToArray();
         }
 
         public int GenerarRMT(object[] pDataIN)
