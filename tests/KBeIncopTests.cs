@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KBeIncopBD.Tests
@@ -215,12 +217,41 @@ namespace KBeIncopBD.Tests
         {
             using KBeIncop kbe = Conectar();
             servidor.Detener();
-            servidor.Iniciar();
             int registros;
             object parametros = DBNull.Value;
             object propietario = null;
+            Assert.Throws<COMException>(() => kbe.AS_GetRecords("empleados", -1, out registros, 0, "", ref parametros, ref propietario));
+            servidor.Iniciar();
             kbe.AS_GetRecords("empleados", -1, out registros, 0, "", ref parametros, ref propietario);
             Assert.Equal(2, registros);
+        }
+
+        // Gives kbe's channel a timeout shorter than the slow statement it is about to send.
+        private static void Vencer(KBeIncop kbe)
+        {
+            ((IContextChannel)typeof(KBeIncop).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kbe)).OperationTimeout = TimeSpan.FromMilliseconds(200);
+        }
+
+        [Fact]
+        public void AS_ApplyUpdatesYEjecutarSQL_QueVencenElTiempo_DanCOMExceptionSinEnviarseDeNuevo()
+        {
+            using KBeIncop kbe = Conectar(), otro = Conectar(), tercero = Conectar();
+            Consultar(tercero, "CREATE TEMP VIEW lenta AS WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 3000000) SELECT count(*) FROM c");
+            Consultar(tercero, "CREATE TEMP TRIGGER lento AFTER INSERT ON main.rmt WHEN new.usuario = 'lento' BEGIN SELECT * FROM lenta; END");
+            int errores;
+            object propietario = null;
+            object salida;
+            string error;
+            Vencer(kbe);
+            Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => kbe.AS_ApplyUpdates("rmt", new object[] { new object[] { "lento", "01", "delta" } }, -1, out errores, ref propietario)).Message);
+            Vencer(otro);
+            Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => otro.EjecutarSQL(new object[] { "INSERT INTO rmt VALUES ('lento', '01', 'sql')" }, out salida, out error)).Message);
+            object[] filas = Consultar(tercero, "SELECT datos FROM rmt WHERE usuario = 'lento'");
+            tercero.Dispose();
+            // Mono's host may take no new connection for a minute after clients drop mid-call: start it anew.
+            servidor.Detener();
+            servidor.Iniciar();
+            Assert.Equal(new object[] { new object[] { "delta" }, new object[] { "sql" } }, filas);
         }
     }
 }

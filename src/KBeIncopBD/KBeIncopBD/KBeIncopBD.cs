@@ -60,12 +60,7 @@ namespace KBeIncopBD
             }
             catch (TimeoutException ee)
             {
-                InicializaServer();
-                var retc1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retc1 == null)
-                    return DBNull.Value;
-                else
-                    return retc1;
+                throw new System.Runtime.InteropServices.COMException(ee.GetType().FullName + Message);
             }
             catch (Exception ee)
             {
@@ -266,13 +261,13 @@ namespace KBeIncopBD
             {
                 p_data_out = 0;
                 p_txtError = ee.Message;
-                return 0;//Predeterminado
+                return 1;//Predeterminado
             }
             catch (TimeoutException ee)
             {
                 p_data_out = 0;
                 p_txtError = ee.Message;
-                return 0;//Predeterminado
+                return 1;//Predeterminado
             }
             catch (Exception ee)
             {
@@ -458,12 +453,7 @@ namespace KBeIncopBD
             }
             catch (TimeoutException ee)
             {
-                InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] pDataOUT1;
-                int lnResultado = com.EjecutarSQL(pData, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
-                return lnResultado;
+                throw new System.Runtime.InteropServices.COMException(ee.GetType().FullName + "  " + Message);
             }
             catch (Exception ee)
             {
