@@ -8,7 +8,7 @@ namespace KBeIncopBD
     [ComVisible(true)]
     public interface IKBeIncop
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -29,8 +29,8 @@ namespace KBeIncopBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Servicio;
 
         private string Message="El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -467,18 +467,18 @@ namespace KBeIncopBD
 
         private void InicializaServer()
         { 
-            Set_Appserver(g_valueA,g_valueB);
+            Set_Appserver(g_Servidor,g_Servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com= new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeIncopWCF>(valueA, valueB).Channel;
+            g_Servidor = pStServidor;
+            g_Servicio = pStServicio;
+            com= new KactusDiscovery.ServiceWrapper<ServiceReference.IKBeIncopWCF>(pStServidor, pStServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -6,10 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: dirección del servidor (host:puerto); valueB: nombre del servicio.
-        public ServiceWrapper(string valueA, string valueB)
+        // servidor: dirección del servidor (host:puerto); servicio: nombre del servicio.
+        public ServiceWrapper(string servidor, string servicio)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             Channel = factory.CreateChannel();
         }
     }
