@@ -75,9 +75,7 @@ namespace KBeIncopBD
             if (Params is DBNull)
                 Params = "";
             object[] miparams = Params as Object[];
-            if (Params is Object[] && !(Params is DBNull))
-                miparams = (object[])Params;
-            else
+            if (miparams == null)
                 miparams = new object[] { Params };
             try
             {
@@ -384,8 +382,7 @@ namespace KBeIncopBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int lnRetorno=com.GenerarRMT(pData);
-                return lnRetorno;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ee)
             {
